@@ -1,0 +1,52 @@
+using System;
+using BepInEx;
+using System.Security;
+using System.Security.Permissions;
+using UnityEngine;
+
+namespace WarpPointOnMap;
+
+[BepInPlugin(Plugin.ModID, Plugin.ModName, Plugin.Version)]
+public class Plugin : BaseUnityPlugin
+{
+    public const string Version = "1.0.2";
+    public const string ModID = "dordedor.warppointonmap";
+    public const string ModName = "WarpPointOnMap";
+
+    bool inited;
+    static bool logInit;
+    static string path;
+
+    public void OnEnable()
+    {
+        On.RainWorld.OnModsInit += RainWorld_OnModsInit;
+    }
+
+    void RainWorld_OnModsInit(On.RainWorld.orig_OnModsInit orig, RainWorld self)
+    {
+        orig(self);
+
+        if (inited)
+            return;
+
+        WarpOnMap.HooksOn();
+
+        inited = true;
+    }
+
+    public static void Log(string msg)
+    {
+    }
+
+    public static void TraceStack()
+    {
+        System.Diagnostics.StackTrace stackTrace_ = new System.Diagnostics.StackTrace(true);
+        for (int idx = 0; idx < stackTrace_.FrameCount; ++idx)
+        {
+            System.Diagnostics.StackFrame frame_ = stackTrace_.GetFrame(idx);
+            Log($"{frame_.GetMethod().DeclaringType}.{frame_.GetMethod().Name} : {frame_.GetFileLineNumber()}");
+        }
+    }
+
+    public static float EaseInOutCubic(float f) => f < .5f ? 4 * f * f * f : 1 - Mathf.Pow(-2 * f + 2, 3) / 2;
+}
