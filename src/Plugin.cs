@@ -36,6 +36,13 @@ public class Plugin : BaseUnityPlugin
 
     public static void Log(string msg)
     {
+        if (!logInit)
+        {
+            path = System.IO.Path.Combine(RWCustom.Custom.RootFolderDirectory(), "WarpPointOnMap.log");
+            System.IO.File.WriteAllText(path, "");
+            logInit = true;
+        }
+        System.IO.File.AppendAllText(path, msg + Environment.NewLine);
     }
 
     public static void TraceStack()

@@ -1,6 +1,5 @@
 using System;
 using HUD;
-using On.RWCustom;
 using RWCustom;
 using System.Collections.Generic;
 using Watcher;

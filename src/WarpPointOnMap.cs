@@ -1,5 +1,4 @@
 using HUD;
-using On.RWCustom;
 using RWCustom;
 using Watcher;
 using UnityEngine;
