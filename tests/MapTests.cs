@@ -77,6 +77,8 @@ public class MapTests
     {
         Scene scene = new Scene("ta", Warp("TE"), "");
         scene.Visit("tb", "tc", "td", "te");
+        scene.save.miscWorldSaveData.regionsInfectedBySentientRot.Add("TC");
+        Region.sentientRotRegions.Add("td");
         scene.world.regionState.spawnedWarpPoints["TA_R1:1:1"] = Warp("TB");
         scene.world.regionState.spawnedWarpPoints["TA_R0:1:1"] = Warp("TE");
         scene.world.regionState.spawnedWarpPoints["TZ_R0:1:1"] = Warp("TF");
@@ -88,7 +90,7 @@ public class MapTests
         scene.Reveal(map);
         scene.Reveal(map);
 
-        Assert.Equal(new[] { "te", "tb", "tc", "td" }, Shown(map).Select(marker => marker.name));
+        Assert.Equal(new[] { ("te", orange), ("tb", orange), ("tc", purple), ("td", purple) }, Shown(map).Select(marker => (marker.name, marker.glow)));
         Assert.Contains("warp linked to TD", File.ReadAllText(Path.Combine(Custom.RootFolderDirectory(), "WarpPointOnMap.log")));
     }
 
@@ -105,7 +107,7 @@ public class MapTests
         Map.MapObject kept = map.mapObjects[0];
         scene.world.regionState.spawnedWarpPoints.Remove("TA_R0:2:2");
         map.Update();
-        Assert.Equal(2, map.mapObjects.Count);
+        Assert.Equal(10, map.inFrontContainer.children.Count);
         scene.player.RevealMap = false;
         map.Update();
         scene.Reveal(map);

@@ -6,6 +6,8 @@ using RWCustom;
 using UnityEngine;
 using Watcher;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WarpPointOnMap.Tests;
 
 // The stand-in game with the plug-in joined once for the whole run, as the game joins it; each scene is a world
