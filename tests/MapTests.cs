@@ -30,7 +30,7 @@ public class MapTests
     [InlineData("false~false~0~0~true~1", 0, true)] // limited use, one left
     public void PlacedWarpShowsOnlyWhileUsable(string rest, int cycle, bool shown)
     {
-        Scene scene = new Scene("ta", Warp("TB", rest) + ", " + Warp("", "false~false~0~0~false~0"));
+        Scene scene = new Scene("ta", Warp("TB", rest) + ", " + Warp(""));
         scene.save.cycleNumber = cycle;
 
         Assert.Equal(shown ? 1 : 0, scene.Open().mapObjects.Count);
