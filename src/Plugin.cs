@@ -47,11 +47,11 @@ public class Plugin : BaseUnityPlugin
 
     public static void TraceStack()
     {
-        System.Diagnostics.StackTrace stackTrace_ = new System.Diagnostics.StackTrace(true);
-        for (int idx = 0; idx < stackTrace_.FrameCount; ++idx)
+        System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace(true);
+        for (int idx = 0; idx < stackTrace.FrameCount; ++idx)
         {
-            System.Diagnostics.StackFrame frame_ = stackTrace_.GetFrame(idx);
-            Log($"{frame_.GetMethod().DeclaringType}.{frame_.GetMethod().Name} : {frame_.GetFileLineNumber()}");
+            System.Diagnostics.StackFrame frame = stackTrace.GetFrame(idx);
+            Log($"{frame.GetMethod().DeclaringType}.{frame.GetMethod().Name} : {frame.GetFileLineNumber()}");
         }
     }
 
