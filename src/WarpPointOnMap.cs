@@ -89,20 +89,20 @@ public class WarpPointOnMap : HUD.Map.MapObject
         this.regionSprite.isVisible = true;
     }
 
-    void TryLoadRegionSprite(string text)
+    void TryLoadRegionSprite(string illustrationName)
     {
-        if (!Futile.atlasManager.DoesContainElementWithName(text))
+        if (!Futile.atlasManager.DoesContainElementWithName(illustrationName))
         {
             // If the PNG is missing, an empty texture is still registered under this name. The
             // FSprite created below then resolves, and the load is not tried again.
             var texture = new Texture2D(0, 0);
-            string path = AssetManager.ResolveFilePath("illustrations/" + text + ".png");
+            string path = AssetManager.ResolveFilePath("illustrations/" + illustrationName + ".png");
             if (System.IO.File.Exists(path))
             {
                 ImageConversion.LoadImage(texture, System.IO.File.ReadAllBytes(path));
             }
             texture.filterMode = FilterMode.Point;
-            Futile.atlasManager.LoadAtlasFromTexture(text, texture, false);
+            Futile.atlasManager.LoadAtlasFromTexture(illustrationName, texture, false);
         }
     }
 
@@ -115,20 +115,20 @@ public class WarpPointOnMap : HUD.Map.MapObject
         float distanceFade = Plugin.EaseInOutCubic(1 - Mathf.InverseLerp(minFadeOutDistance, maxFadeOutDistance, Vector2.Distance(mapPos, midScreen)));
         // Icons fade out on map layers other than the one being viewed. A layer difference of 1 or
         // more hides them completely.
-        distanceFade *= Plugin.EaseInOutCubic(1 - Mathf.Clamp01(Mathf.Abs(Mathf.Lerp(map.lastDepth, map.depth, timeStacker) - (float)map.mapData.LayerOfRoom(room))));
+        distanceFade *= Plugin.EaseInOutCubic(1 - Mathf.Clamp01(Mathf.Abs(Mathf.Lerp(map.lastDepth, map.depth, timeStacker) - map.mapData.LayerOfRoom(room))));
 
-        float mapScale = Mathf.Lerp(map.lastFade, map.fade, timeStacker);
+        float mapFade = Mathf.Lerp(map.lastFade, map.fade, timeStacker);
         // Nothing shows until the map fade reaches 0.6. While the icon is visible, distance brings
         // alpha down to no less than 60%.
-        float alpha = Mathf.InverseLerp(0.6f, 1, mapScale) * Mathf.Lerp(0.6f, 1, distanceFade);
+        float alpha = Mathf.InverseLerp(0.6f, 1, mapFade) * Mathf.Lerp(0.6f, 1, distanceFade);
 
         this.bkgGlow.SetPosition(mapPos);
         this.bkgGlow.alpha = alpha;
-        this.bkgGlow.scale = 10 * distanceFade * mapScale;
+        this.bkgGlow.scale = 10 * distanceFade * mapFade;
 
         this.distortionSprite.SetPosition(mapPos);
         this.distortionSprite.alpha = alpha;
-        this.distortionSprite.scale = 8.5f * distanceFade * mapScale;
+        this.distortionSprite.scale = 8.5f * distanceFade * mapFade;
 
         this.regionSprite.SetPosition(mapPos);
         this.regionSprite.alpha = alpha;
