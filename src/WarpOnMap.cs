@@ -29,8 +29,6 @@ internal static class WarpOnMap
 
     static bool lastReveal;
 
-    static bool inited;
-
     static void Map_Update(On.HUD.Map.orig_Update orig, HUD.Map self)
     {
         orig(self);
@@ -43,10 +41,10 @@ internal static class WarpOnMap
 
         if (self.mapData.world == null) return;
 
-        Player playerInRoom = (self.hud.owner as Player);
+        Player player = self.hud.owner as Player;
         // Markers are added only when the HUD owner is a Player playing as the Watcher; every
         // other owner or character leaves the map untouched.
-        if (playerInRoom == null || playerInRoom.SlugCatClass != WatcherEnums.SlugcatStatsName.Watcher)
+        if (player == null || player.SlugCatClass != WatcherEnums.SlugcatStatsName.Watcher)
             return;
 
         // This block runs once each time RevealMap turns on, not on every frame while it stays on.
@@ -66,7 +64,6 @@ internal static class WarpOnMap
             }
             dynamicWarpRefs.Clear();
 
-            Player player = self.hud.owner as Player;
             if (player != null)
             {
                 SaveState saveState = self.hud.rainWorld.progression.currentSaveState;
@@ -134,7 +131,7 @@ internal static class WarpOnMap
                 if (warpRef.TryGetTarget(out WarpPointOnMap warpIcon))
                 {
                     warpIcon.Destroy();
-                    warpRef.SetTarget(null as WarpPointOnMap);
+                    warpRef.SetTarget(null);
                 }
             }
             icons2Remove.Clear();
@@ -156,8 +153,8 @@ internal static class WarpOnMap
 
         if (self.mapData.world == null) return;
 
-        Player playerInRoom = (self.hud.owner as Player);
-        if (playerInRoom == null || playerInRoom.SlugCatClass != WatcherEnums.SlugcatStatsName.Watcher)
+        Player player = self.hud.owner as Player;
+        if (player == null || player.SlugCatClass != WatcherEnums.SlugcatStatsName.Watcher)
             return;
         
         // A new map means the icons from the previous map are stale. Their references are cleared
@@ -165,19 +162,18 @@ internal static class WarpOnMap
         // icons.
         foreach (var warpRef in dynamicWarpRefs)
         {
-            warpRef.SetTarget(null as WarpPointOnMap);
+            warpRef.SetTarget(null);
         }
         dynamicWarpRefs.Clear();
 
         foreach (var warpRef in regionPlacedWarpRefs)
         {
-            warpRef.SetTarget(null as WarpPointOnMap);
+            warpRef.SetTarget(null);
         }
         regionPlacedWarpRefs.Clear();
 
         lastReveal = false;
 
-        World world = mapData.world;
         RainWorldGame game = mapData.world.game;
         List<AbstractRoom> abstractRooms = mapData.world.abstractRooms;
 
@@ -314,19 +310,18 @@ internal static class WarpOnMap
         Plugin.Log("Get warp at " + text);
 
         if (placedObj == null || placedObj.data == null || !(placedObj.data is Watcher.WarpPoint.WarpPointData)
-            || (placedObj.data as Watcher.WarpPoint.WarpPointData).RegionString == null)
+            || warpPointData.RegionString == null)
         {
             Plugin.Log("warp data failed, return");
             return;
         }
 
-        Plugin.Log("warp linked to " + (placedObj.data as Watcher.WarpPoint.WarpPointData).RegionString);
+        Plugin.Log("warp linked to " + warpPointData.RegionString);
 
         if (!ShouldWarpPointShow(saveState, warpPointData))
             return;
 
-        string fromRegion = text.Split('_')[0].ToLowerInvariant();
-        string toRegion = (placedObj.data as Watcher.WarpPoint.WarpPointData).RegionString.ToLowerInvariant();
+        string toRegion = warpPointData.RegionString.ToLowerInvariant();
 
         // The loop runs backwards so RemoveAt does not skip any entries. A matching candidate is
         // kept alive instead of being destroyed and then recreated.
