@@ -105,13 +105,13 @@ internal static class WarpOnMap
                 //warps spawned by game
                 foreach (var pair in player.room.world.regionState.spawnedWarpPoints)
                 {
-                    AddDynamicWarpOnMap(saveState, pair, player.room.world, visitedRegions, infectedRegions, ref self, ref icons2Remove);
+                    AddDynamicWarpOnMap(saveState, pair, player.room.world, visitedRegions, infectedRegions, self, icons2Remove);
                 }
 
                 //ripple
                 foreach (var pair in player.room.world.regionState.spawnedRippleRegions)
                 {
-                    AddDynamicWarpOnMap(saveState, pair, player.room.world, visitedRegions, infectedRegions, ref self, ref icons2Remove);
+                    AddDynamicWarpOnMap(saveState, pair, player.room.world, visitedRegions, infectedRegions, self, icons2Remove);
                 }
 
                 //from placed obj
@@ -119,7 +119,7 @@ internal static class WarpOnMap
                 {
                     foreach (var pair in player.room.game.GetStorySession.saveState.deathPersistentSaveData.spawnedWarpPoints)
                     {
-                        AddDynamicWarpOnMap(saveState, pair, player.room.world, visitedRegions, infectedRegions, ref self, ref icons2Remove);
+                        AddDynamicWarpOnMap(saveState, pair, player.room.world, visitedRegions, infectedRegions, self, icons2Remove);
                     }
                 }
             }
@@ -285,29 +285,25 @@ internal static class WarpOnMap
         World world,
         List<string> visitedRegions,
         List<string> infectedRegions,
-        ref HUD.Map self,
-        ref List<WeakReference<WarpPointOnMap>> icons2Remove
+        HUD.Map map,
+        List<WeakReference<WarpPointOnMap>> icons2Remove
     )
     {
-        string text;
-        PlacedObject placedObj;
-
-        text = Watcher.WarpPoint.RoomFromIdentifyingString(pair.Key);
-        placedObj = new PlacedObject(PlacedObject.Type.WarpPoint, null);
+        string roomName = Watcher.WarpPoint.RoomFromIdentifyingString(pair.Key);
+        PlacedObject placedObj = new PlacedObject(PlacedObject.Type.WarpPoint, null);
 
         string[] stringParsed = Regex.Split(pair.Value.Trim(), "><");
         (placedObj.data as Watcher.WarpPoint.WarpPointData).owner.FromString(stringParsed);
 
         Watcher.WarpPoint.WarpPointData warpPointData = placedObj.data as Watcher.WarpPoint.WarpPointData;
 
-        AbstractRoom abstractRoom;
-        abstractRoom = world.GetAbstractRoom(text);
+        AbstractRoom abstractRoom = world.GetAbstractRoom(roomName);
         if (abstractRoom == null)
         {
             return;
         }
 
-        Plugin.Log("Get warp at " + text);
+        Plugin.Log("Get warp at " + roomName);
 
         if (placedObj == null || placedObj.data == null || !(placedObj.data is Watcher.WarpPoint.WarpPointData)
             || warpPointData.RegionString == null)
@@ -361,7 +357,7 @@ internal static class WarpOnMap
 
         // This is a last check against icons that are on the map but are not tracked in either
         // list.
-        foreach (var mapObj in self.mapObjects)
+        foreach (var mapObj in map.mapObjects)
         {
             if (mapObj is WarpPointOnMap warpIcon)
             {
@@ -370,8 +366,8 @@ internal static class WarpOnMap
             }
         }
 
-        var warpMapObject = new WarpPointOnMap(self, abstractRoom.index, placedObj.pos, toRegion, visitedRegions.Contains(toRegion), infectedRegions.Contains(toRegion));
-        self.mapObjects.Add(warpMapObject);
+        var warpMapObject = new WarpPointOnMap(map, abstractRoom.index, placedObj.pos, toRegion, visitedRegions.Contains(toRegion), infectedRegions.Contains(toRegion));
+        map.mapObjects.Add(warpMapObject);
         dynamicWarpRefs.Add(new WeakReference<WarpPointOnMap>(warpMapObject));
     }
 }
